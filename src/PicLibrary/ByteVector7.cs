@@ -8,6 +8,7 @@ namespace PicLibrary
 {
 public sealed partial class ByteVector7 : IEnumerable<byte>
 {
+    public byte[] NullBasedArray;
     public ByteVector7() => NullBasedArray = new byte[7];
     public ByteVector7 Clone()
     {

@@ -34,6 +34,17 @@ namespace PicLibrary
         public static TUART[] UARTs;
         public static TTimer[] Timers;
         public static k InitProc;
+        public static ByteVector7 TRIS;
+
+        static PicLibrary()
+        {
+            PICControllers = new TPICCOntroller { Clock = 40, Timers = 4, Uarts = 1 }; //PIC18F4520
+            FMain = new PABCSystem.Text();
+            FInit = new PABCSystem.Text();
+            FSketch = new PABCSystem.Text();
+            TRIS = new ByteVector7();
+            PicLibrary_implementation______.PicLibrary_implementation______.InitControllerArrays();
+        }
 
         //Выполняется перед запуском главного цикла
         //-----------------------------------------
@@ -226,7 +237,7 @@ namespace PicLibrary
                     break;
             }
 
-            PABCSystem.PABCSystem.Writeln(FInit, '}');
+            if (YesCompile == true) PABCSystem.PABCSystem.Writeln(FInit, '}');
 
             if (YesCompile == true)
             {

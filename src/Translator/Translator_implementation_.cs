@@ -25,7 +25,7 @@ namespace Translator_implementation______
                      ^ (Result > 0)
                    )
                 {
-                    Result = i;
+                    Result = Result > 0 ? i - 1 : i;
                     break;
                 }
             return Result;
@@ -48,7 +48,7 @@ namespace Translator_implementation______
                      ^ (Result == 1)
                    )
                 {
-                    Result = i + 1;
+                    Result = Result == 1 ? i + 1 : i;
                     break;
                 }
             return Result;

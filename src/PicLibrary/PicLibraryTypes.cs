@@ -1,0 +1,30 @@
+using System;
+
+namespace PicLibrary
+{
+    //Процедуры без параметров: обработчики таймеров, InitProc и аргумент Run
+    public delegate void TInterrupt();
+    public delegate void k();
+    public delegate void l();
+
+    public struct TTimer
+    {
+        public long Counter, Delay; //мкс
+        public int Prescale, PrescaleCode, ProgramScale, Tail;
+        public TInterrupt IntProc;
+
+        public void bi() => this = default(TTimer);
+    }
+
+    public struct TUART
+    {
+        public void bg() => this = default(TUART);
+    }
+
+    public struct TPICCOntroller
+    {
+        public int Clock; //Наибольшая частота, МГц
+        public int Timers;
+        public int Uarts;
+    }
+}
