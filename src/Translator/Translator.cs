@@ -62,16 +62,18 @@ namespace Translator
         static bool InSection(int i, int Sep) =>
             i <= PABCSystem.PABCSystem.High(Code) && (Trimmed(i) == "" || FindOperator(Code[i], Sep, 1) > -1 && !StartsWith(i, 9));
 
+        //Текст S с позиции From до позиции To (не включая) без пробелов по краям
+        static string Between(string S, int From, int To) =>
+            Translator_implementation______.Translator_implementation______.DeleteSpaceBars(PABCSystem.PABCSystem.Copy(S, From, To - From), 0);
+
         //Текст между Operators[N] и следующей ';' в строке i
         static string After(int i, int N)
         {
             int p = FindOperator(Code[i], N, 1) + PABCSystem.PABCSystem.Length(Operators[N]);
-            return Translator_implementation______.Translator_implementation______.DeleteSpaceBars(
-                PABCSystem.PABCSystem.Copy(Code[i], p, FindOperator(Code[i], 5, p) - p), 0);
+            return Between(Code[i], p, FindOperator(Code[i], 5, p));
         }
 
-        static string Before(int i, int N) => Translator_implementation______.Translator_implementation______.DeleteSpaceBars(
-            PABCSystem.PABCSystem.Copy(Code[i], 1, FindOperator(Code[i], N, 1) - 1), 0);
+        static string Before(int i, int N) => Between(Code[i], 1, FindOperator(Code[i], N, 1));
 
         //Константы: порт (RC + 1) как бит порта, число как есть
         public static void CompileConst(ref string[] OutCode)
@@ -120,8 +122,7 @@ namespace Translator
                 if (p > -1)
                 {
                     int o = FindOperator(s, 13, p), c = FindOperator(s, 14, p);
-                    s = Translator_implementation______.Translator_implementation______.DeleteSpaceBars(PABCSystem.PABCSystem.Copy(s, o + 1, c - o - 1), 0) + " = "
-                      + Translator_implementation______.Translator_implementation______.DeleteSpaceBars(PABCSystem.PABCSystem.Copy(s, c + 1, s.LastIndexOf(')') - c), 0) + ";";
+                    s = Between(s, o + 1, c) + " = " + Between(s, c + 1, s.LastIndexOf(')') + 1) + ";";
                 }
                 while (FindOperator(s, 6, 1) > -1)
                     s = Translator_implementation______.Translator_implementation______.Replace(s, 6, "=");
