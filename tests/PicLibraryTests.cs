@@ -15,7 +15,7 @@ public class PicLibraryTests
         P.InitCPUF = P.RunF = P.YesCompile = P.RealTime = false;
         P.TRIS = new PicLibrary.ByteVector7();
         P.Timers = null;
-        PicLibrary_implementation______.PicLibrary_implementation______.InitControllerArrays();
+        PicCodeGenerator.PicCodeGenerator.InitControllerArrays();
         var output = new StringWriter();
         Console.SetOut(output);
         return output;

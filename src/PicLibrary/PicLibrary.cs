@@ -43,7 +43,7 @@ namespace PicLibrary
             FInit = new PABCSystem.Text();
             FSketch = new PABCSystem.Text();
             TRIS = new ByteVector7();
-            PicLibrary_implementation______.PicLibrary_implementation______.InitControllerArrays();
+            PicCodeGenerator.PicCodeGenerator.InitControllerArrays();
         }
 
         //Выполняется перед запуском главного цикла
@@ -74,7 +74,7 @@ namespace PicLibrary
 
         public static void Run(l P)
         {
-            if (YesCompile==true) PicLibrary_implementation______.PicLibrary_implementation______.CompileInitTimers();
+            if (YesCompile==true) PicCodeGenerator.PicCodeGenerator.CompileInitTimers();
             RunF = true;
             int t = default(int), t2 = default(int);
             long Min = default(long);
@@ -95,12 +95,12 @@ namespace PicLibrary
                 Translator.Translator.AddTText(ref MainCode, "  return (EXIT_SUCCESS);");
                 Translator.Translator.AddTText(ref MainCode, "}");
                 //Обработчик прерывания
-                PicLibrary_implementation______.PicLibrary_implementation______.PrepareToHigh_isr();
+                PicCodeGenerator.PicCodeGenerator.PrepareToHigh_isr();
                 for (t = 0; t <= PABCSystem.PABCSystem.High(Timers); t++)
                 {
                     if (Timers[t].Delay > 0)
                     {
-                        PicLibrary_implementation______.PicLibrary_implementation______.RunTimer(t);
+                        PicCodeGenerator.PicCodeGenerator.RunTimer(t);
 
                         Translator.Translator.CompileText(ref MainCode, "OnTimer" + PABCSystem.PABCSystem.IntToStr(t));
                         Translator.Translator.AddTText(ref MainCode, "}");

@@ -46,7 +46,7 @@ namespace Translator
 
         static bool IsWordChar(string S, int i) => i >= 0 && i < S.Length && (char.IsLetterOrDigit(S[i]) || S[i] == '_');
 
-        static string Trimmed(int i) => Translator_implementation______.Translator_implementation______.DeleteSpaceBars(Code[i], 0);
+        static string Trimmed(int i) => TranslatorHelpers.TranslatorHelpers.DeleteSpaceBars(Code[i], 0);
 
         static bool StartsWith(int i, int N) => FindOperator(Trimmed(i), N, 1) == 1;
 
@@ -64,7 +64,7 @@ namespace Translator
 
         //Текст S с позиции From до позиции To (не включая) без пробелов по краям
         static string Between(string S, int From, int To) =>
-            Translator_implementation______.Translator_implementation______.DeleteSpaceBars(PABCSystem.PABCSystem.Copy(S, From, To - From), 0);
+            TranslatorHelpers.TranslatorHelpers.DeleteSpaceBars(PABCSystem.PABCSystem.Copy(S, From, To - From), 0);
 
         //Текст между Operators[N] и следующей ';' в строке i
         static string After(int i, int N)
@@ -85,7 +85,7 @@ namespace Translator
                         string S = "#define " + Before(i, 1) + " ";
                         string Value = After(i, 1);
                         if (Value.StartsWith("R"))
-                            Translator_implementation______.Translator_implementation______.CodeToPort(i, Code[i].IndexOf('R', FindOperator(Code[i], 1, 1)) + 1, ref S);
+                            TranslatorHelpers.TranslatorHelpers.CodeToPort(i, Code[i].IndexOf('R', FindOperator(Code[i], 1, 1)) + 1, ref S);
                         else
                             S = S + Value;
                         AddTText(ref OutCode, S);
@@ -125,9 +125,9 @@ namespace Translator
                     s = Between(s, o + 1, c) + " = " + Between(s, c + 1, s.LastIndexOf(')') + 1) + ";";
                 }
                 while (FindOperator(s, 6, 1) > -1)
-                    s = Translator_implementation______.Translator_implementation______.Replace(s, 6, "=");
+                    s = TranslatorHelpers.TranslatorHelpers.Replace(s, 6, "=");
                 while (FindOperator(s, 7, 1) > -1)
-                    s = Translator_implementation______.Translator_implementation______.Replace(s, 7, "^");
+                    s = TranslatorHelpers.TranslatorHelpers.Replace(s, 7, "^");
                 AddTText(ref OutCode, "  " + s);
             }
         }

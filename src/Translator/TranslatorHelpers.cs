@@ -1,9 +1,9 @@
 using System;
 
-namespace Translator_implementation______
+namespace TranslatorHelpers
 {
     [TranslatorInfo]
-    public class Translator_implementation______
+    public class TranslatorHelpers
     {
         public static int ToCycle(ref string S, int N)
         {

@@ -1,10 +1,10 @@
 using System;
 
 
-namespace PicLibrary_implementation______
+namespace PicCodeGenerator
 {
     [PicCodeGenerator]
-    public class PicLibrary_implementation______
+    public class PicCodeGenerator
     {
         public static string TimerReset(int i, bool ForceTail)
         {

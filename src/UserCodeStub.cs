@@ -1,10 +1,10 @@
 using System;
 using PicLibrary;
 
-namespace usercode_implementation______
+namespace UserCodeStub
 {
     [UserCodeStub]
-    public class usercode_implementation______
+    public class UserCodeStub
     {
         public static void DoNothing()
         {
