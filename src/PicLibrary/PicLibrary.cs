@@ -33,7 +33,7 @@ namespace PicLibrary
         public static TPICCOntroller PICControllers;
         public static TUART[] UARTs;
         public static TTimer[] Timers;
-        public static k InitProc;
+        public static Action InitProc;
         public static ByteVector7 TRIS;
 
         static PicLibrary()
@@ -72,7 +72,7 @@ namespace PicLibrary
             Translator.Translator.AddTText(ref MainCode, "  Init();");
         }
 
-        public static void Run(l P)
+        public static void Run(Action P)
         {
             if (YesCompile==true) PicCodeGenerator.PicCodeGenerator.CompileInitTimers();
             RunF = true;
@@ -116,8 +116,7 @@ namespace PicLibrary
                 PABCSystem.PABCSystem.Flush(FMain);
             }
             
-            l PP=P;
-            InitProc = PP != null ? new k(PP.Invoke) : (k)null;
+            InitProc = P;
 
             PABCSystem.PABCSystem.Writeln("Запущена процедура Start");
             InitProc();

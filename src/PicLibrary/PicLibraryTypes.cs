@@ -2,10 +2,8 @@ using System;
 
 namespace PicLibrary
 {
-    //Процедуры без параметров: обработчики таймеров, InitProc и аргумент Run
+    //Обработчик прерывания таймера
     public delegate void TInterrupt();
-    public delegate void k();
-    public delegate void l();
 
     public struct TTimer
     {
