@@ -130,7 +130,7 @@ namespace PicCodeGenerator
             Array.Resize(ref PicLibrary.PicLibrary.UARTs, PicLibrary.PicLibrary.PICControllers.Uarts);
             while (i < PicLibrary.PicLibrary.PICControllers.Uarts)
             {
-                PicLibrary.PicLibrary.UARTs[i].bg();
+                PicLibrary.PicLibrary.UARTs[i].Init();
                 i++;
             }
 
@@ -138,7 +138,7 @@ namespace PicCodeGenerator
             Array.Resize(ref PicLibrary.PicLibrary.Timers, PicLibrary.PicLibrary.PICControllers.Timers);
             while (i < PicLibrary.PicLibrary.PICControllers.Timers)
             {
-                PicLibrary.PicLibrary.Timers[i].bi();
+                PicLibrary.PicLibrary.Timers[i].Init();
                 i++;
             }
         }

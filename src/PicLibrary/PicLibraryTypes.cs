@@ -11,12 +11,12 @@ namespace PicLibrary
         public int Prescale, PrescaleCode, ProgramScale, Tail;
         public TInterrupt IntProc;
 
-        public void bi() => this = default(TTimer);
+        public void Init() => this = default(TTimer);
     }
 
     public struct TUART
     {
-        public void bg() => this = default(TUART);
+        public void Init() => this = default(TUART);
     }
 
     public struct TPICCOntroller
