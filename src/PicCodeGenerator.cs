@@ -27,7 +27,6 @@ namespace PicCodeGenerator
         public static void CompileInitTimers()
         {
             string s = "";
-            int i = default(int);
             switch (PicLibrary.PicLibrary.Cpu)
             {
                 case PicLibrary.PicLibrary.PIC18F4520:
@@ -42,9 +41,8 @@ namespace PicCodeGenerator
             }
             PABCSystem.PABCSystem.Close(PicLibrary.PicLibrary.FSketch);
 
-            for (var ii = 0; ii <= PABCSystem.PABCSystem.High(PicLibrary.PicLibrary.Timers); ii++)
+            for (var i = 0; i <= PABCSystem.PABCSystem.High(PicLibrary.PicLibrary.Timers); i++)
             {
-                i = ii;
                 if ( PicLibrary.PicLibrary.Timers[i].Delay > 0)
                 {
                     //Считали все описания таймеров из Sketch и заменили значения, где надо

@@ -19,8 +19,8 @@ public sealed partial class ByteVector7 : IEnumerable<byte>
     [System.Runtime.CompilerServices.IndexerName("index")]
     internal byte this[int param]
     {
-        get => NullBasedArray[param-0];
-        set => NullBasedArray[param-0]=value;
+        get => NullBasedArray[param];
+        set => NullBasedArray[param]=value;
     }
     public System.Collections.IEnumerator GetEnumerator() => NullBasedArray.GetEnumerator(); 
     IEnumerator<byte> IEnumerable<byte>.GetEnumerator() => ((IEnumerable<byte>) NullBasedArray).GetEnumerator(); 

@@ -50,11 +50,8 @@ namespace PicLibrary
         //-----------------------------------------
         public static void PrepareToMain()
         {
-            int i = default(int);
-
-            for (var ii = 0; ii <= PABCSystem.PABCSystem.High(Timers); ii++)
+            for (var i = 0; i <= PABCSystem.PABCSystem.High(Timers); i++)
             {
-                i = ii;
                 if (Timers[i].Delay > 0)
                 {
                     Translator.Translator.AddTText(ref MainCode, "int Timer" + PABCSystem.PABCSystem.IntToStr(i) + "_maxcount = " + PABCSystem.PABCSystem.IntToStr
@@ -244,11 +241,8 @@ namespace PicLibrary
                 PABCSystem.PABCSystem.Flush(FInit);
             }
 
-            for (var ii = 0; ii <= PABCSystem.PABCSystem.High(Timers); ii++)
-            {
-                i = ii;
+            for (i = 0; i <= PABCSystem.PABCSystem.High(Timers); i++)
                 Timers[i].Delay = 0;
-            }
         }
         
         public static void SetTimer(byte N, long Delayus, TInterrupt Interrupt)
@@ -297,7 +291,7 @@ namespace PicLibrary
                             Timers[N].PrescaleCode++;
                             t /= 4;
                         }
-                    Timers[N].ProgramScale = PABCSystem.PABCSystem.Trunc(t / (double)256);
+                    Timers[N].ProgramScale = PABCSystem.PABCSystem.Trunc(t / 256);
                     Timers[N].Tail = PABCSystem.PABCSystem.Round(t) - Timers[N].ProgramScale * 256;
                     break;
                 default:
@@ -329,19 +323,19 @@ namespace PicLibrary
             }
 
             Bank = 'A';
-            int bankIndex = (int)(Port / (double)RB) - 1;
+            int bankIndex = Port / RB - 1;
             for (i = 0; i <= bankIndex; i++)
                 Bank = PABCSystem.PABCSystem.ChrUnicode((ushort)(Bank + 1));
 
             PABCSystem.PABCSystem.Writeln("Порт R", Bank, PABCSystem.PABCSystem.Chr((ushort)(48 + Port % RB)), " успешно задан на вход");
-            TRIS.NullBasedArray[(int)(Port / (double)RB) - 0] = (byte)(TRIS.NullBasedArray[(int)(Port / (double)RB) - 0] | (1 << (int)(Port % RB)));
+            TRIS.NullBasedArray[Port / RB] = (byte)(TRIS.NullBasedArray[Port / RB] | (1 << Port % RB));
         }
 
         public static void SetBit(byte Port, byte Bit)
         {
             char Bank = 'A';
 
-            int bankIndex = (int)(Port / (double)RB) - 1;
+            int bankIndex = Port / RB - 1;
             for (var i = 0; i <= bankIndex; i++)
                 Bank = PABCSystem.PABCSystem.ChrUnicode((ushort)(Bank + 1));
             

@@ -98,7 +98,7 @@ namespace TranslatorHelpers
         public static void CodeToPort (int NString, int Pos, ref string S)
         {
             S = S + "PORT"
-              + Convert.ToString(Translator.Translator.Code[NString][Pos + 1-1])
+              + Convert.ToString(Translator.Translator.Code[NString][Pos])
               + "bits." + PABCSystem.PABCSystem.Copy(Translator.Translator.Code[NString], Pos, 2);
             int p = Translator.Translator.FindOperator(Translator.Translator.Code[NString], 2, 1);
             if (p == -1) S = S + "0";
