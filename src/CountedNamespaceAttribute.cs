@@ -4,10 +4,10 @@ public class CountedNamespaceAttribute : Attribute
 {
     public string Namespace;
     public int count;
-    public CountedNamespaceAttribute(int com, string filename)
+    public CountedNamespaceAttribute(int count, string name)
         : base()
     {
-        count = com;
-        Namespace = filename;
+        this.count = count;
+        Namespace = name;
     }
 }
